@@ -12,7 +12,7 @@ namespace ELRALIN.ClientFramework.Application
     {
         private static readonly ILog Log = LogManager.GetLogger(typeof(AwardingBodyApplication));
         private static readonly string AoUrl = ConfigurationManager.AppSettings["AoUrl"];
-        private static Timer ediTimer, rpcTimer; // kept so that they are not collected
+        private static Timer ediTimer, rpcTimer; // kept from garbage collection
 
         public static void PollEdiSpecificInterval()
         {

@@ -1,6 +1,6 @@
 #!/usr/bin/env python3
-# Stand-in for the awarding organisation's (AO) server: a queue of documents for each path; GET on an
-# empty /Pull waits 20 s for one.
+# Stand-in for the AO's server: a queue of documents for each path; GET on an empty /Pull waits 20 s
+# for one.
 import queue
 import sys
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer

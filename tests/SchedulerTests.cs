@@ -32,7 +32,7 @@ public class SchedulerTests
         typeof(Scheduler).GetMethod("OnStart", BindingFlags.NonPublic | BindingFlags.Instance)
             .Invoke(new Scheduler(), new object[] { new string[0] });
 
-        // The AO gives the sent RPC back once, so it is asked last.
+        // Asked last, as the AO gives the sent RPC back once.
         Assert.True(SpinWait.SpinUntil(() => Texts("Edi") == "<edi>1</edi> <edi>2</edi>" && Texts("Pull") == "<pull/>" && Texts("Rpc") == ""
             && (long)Query("SELECT COUNT(*) FROM Log WHERE Message LIKE 'INFO Received %'") == 3
             && new EventLog("Application").Entries.Cast<EventLogEntry>().Count(entry => entry.Source == "Scheduler" && entry.Message.StartsWith("Received ")) == 3
