@@ -3,6 +3,7 @@ using System.ServiceProcess;
 using System.Threading.Tasks;
 using ELRALIN.ClientFramework.Application;
 using ELRALIN.Logging;
+using log4net;
 
 namespace ELRALIN.Core.Component
 {
@@ -29,7 +30,7 @@ namespace ELRALIN.Core.Component
                 AwardingBodyApplication.PollEdiSpecificInterval();
                 AwardingBodyApplication.SendRpcSpecificInterval();
                 AwardingBodyApplication.StartPullRequest();
-            });
+            }).ContinueWith(task => { if (task.IsFaulted) { LogManager.GetLogger(GetType()).Error("Start failed", task.Exception); Stop(); } });
         }
 
         protected override void Dispose(bool disposing)
