@@ -11,7 +11,7 @@ namespace ELRALIN.Core.Component
     public class ProjectInstaller : Installer
     {
         private IContainer components;
-        private ServiceProcessInstaller serviceProcessInstaller1;
+        private ServiceProcessInstaller serviceProcessInstaller;
         private ServiceInstaller serviceInstaller;
 
         /// <summary>
@@ -59,11 +59,11 @@ namespace ELRALIN.Core.Component
         /// </summary>
         private void InitializeComponent()
         {
-            this.serviceProcessInstaller1 = new ServiceProcessInstaller();
+            this.serviceProcessInstaller = new ServiceProcessInstaller();
             this.serviceInstaller = new ServiceInstaller();
 
-            this.serviceProcessInstaller1.Password = null;
-            this.serviceProcessInstaller1.Username = null;
+            this.serviceProcessInstaller.Password = null;
+            this.serviceProcessInstaller.Username = null;
 
             this.serviceInstaller.Description = "ELRALIN Core Component to communicate with AO";
             this.serviceInstaller.DisplayName = "ELRALIN Core Component";
@@ -71,7 +71,7 @@ namespace ELRALIN.Core.Component
             this.serviceInstaller.StartType = ServiceStartMode.Automatic;
 
             this.Installers.AddRange(new Installer[] {
-                                                         this.serviceProcessInstaller1,
+                                                         this.serviceProcessInstaller,
                                                          this.serviceInstaller});
         }
     }
